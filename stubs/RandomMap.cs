@@ -49,7 +49,7 @@ public abstract class RandomMap {
   public static string Status;
   static Dictionary<string, float[]> scenarioAreas;  // x and z in meters
   static List<float[]> units;                        // placed units' positions in meters
-  static int armies;
+  static int armies, triggers;
   static Trigger current;  // conditions and effects go to the trigger made last
 
   static RandomMap() {
@@ -67,6 +67,7 @@ public abstract class RandomMap {
     scenarioAreas = new Dictionary<string, float[]>();
     units = new List<float[]>();
     armies = 0;
+    triggers = 0;
     current = null;
   }
 
@@ -182,7 +183,7 @@ public abstract class RandomMap {
   public static string GetTriggerLocationString(float x, float z) => Text(x) + ",0," + Text(z);
 
   public static int CreateTrigger(string name, bool active, bool runImmediately, bool loop = false, int priority = 0) {
-    current = new Trigger { Id = Triggers.Count, Name = name, Active = active, RunImmediately = runImmediately, Loop = loop, Priority = priority };
+    current = new Trigger { Id = triggers++, Name = name, Active = active, RunImmediately = runImmediately, Loop = loop, Priority = priority };
     Record.Add(current);
     return current.Id;
   }
