@@ -604,9 +604,10 @@ public partial class RMScript : RandomMap {
   {
     // Every camp belongs to player 2, moves toward "270,0,270" and is placed at a random fraction
     // between 0.05 and 0.2 on each axis.
-    UtilsCA_MakeCampAtLoc(2, null, strUnitType, nStartDelay, nSpawnInterval, "270,0,270", null, RandFloat(.05f,.2f), RandFloat(.05f, .2f), null, nMaintainCount);
-    // This condition attaches to the spawn trigger just created, which is the last trigger made by
-    // the camp call when there is no start delay.
+    int triggerSpawn = UtilsCA_MakeCampAtLoc(2, null, strUnitType, nStartDelay, nSpawnInterval, "270,0,270", null, RandFloat(.05f,.2f), RandFloat(.05f, .2f), null, nMaintainCount);
+    // This condition attaches to the spawn trigger, which is made current again because a start
+    // delay makes the start trigger the last one created.
+    SetCurrentTrigger(triggerSpawn);
     TriggerCondition_PlayerUnitCount(_mainPlayerId, strCheckUnit, ">=", checkCount);
   }
 

@@ -188,6 +188,7 @@ public abstract class RandomMap {
     return current.Id;
   }
 
+  public static void SetCurrentTrigger(int trigger) => current = Triggers[trigger];
   public static void SetTriggerPriority(int priority) => current.Priority = priority;
   public static void SetTriggerActive(bool active) => current.Active = active;
 

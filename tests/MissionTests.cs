@@ -59,15 +59,15 @@ public class MissionTests {
     Assert.False(spawn.Active);
     Assert.True(spawn.Loop);
     Assert.Equal(0, spawn.Priority);
-    Assert.Equal(new[] { "Timer 11", "PlayerUnitCount 2 NPC_Badari_Slinger < 6", "PlayerPopulation 2 < 180", "QuestVarCheck ATTACK_COMPLETE == 0" }, spawn.Conditions);
+    Assert.Equal(new[] { "Timer 11", "PlayerUnitCount 2 NPC_Badari_Slinger < 6", "PlayerPopulation 2 < 180", "QuestVarCheck ATTACK_COMPLETE == 0", "PlayerUnitCount 1 Eg_Bldg_GuardTower >= 6" }, spawn.Conditions);
     string[] deploy = spawn.Effects[0].Split(' ');
     Assert.Equal("ArmyDeploy 2 " + army + " NPC_Badari_Slinger", string.Join(" ", deploy.Take(4)));
     Assert.All(deploy[4].Split(",0,"), m => Assert.InRange(float.Parse(m), 27f, 108f));
     Assert.Equal("FireEvent " + move.Id, spawn.Effects[1]);
-    // The main player's unit count lands on the trigger made last, the start trigger.
-    Assert.Equal(new[] { "Timer 300", "PlayerUnitCount 1 Eg_Bldg_GuardTower >= 6" }, start.Conditions);
+    // The main player's unit count gates each spawn, not only the start.
+    Assert.Equal(new[] { "Timer 300" }, start.Conditions);
     Assert.Equal(new[] { "FireEvent " + spawn.Id }, start.Effects);
-    Assert.Equal("PlayerUnitCount 1 LogicalTypeNeededForVictory >= 100", Named("UtilsCA_CAMPL_17_TRIGGER_START").Conditions[1]);
+    Assert.Equal("PlayerUnitCount 1 LogicalTypeNeededForVictory >= 100", Named("UtilsCA_CAMPL_17_TRIGGER_SPAWN").Conditions.Last());
     Assert.Equal(4, Named("UtilsCA_CAMPL_17_TRIGGER_SPAWN").Priority);
   }
 
