@@ -361,24 +361,20 @@ public partial class RMScript : RandomMap {
         }
         if (upgradeTech) {
           // Legendary halves every age timing, for example 480 to 240 seconds and 1800 to 900.
-          float ageDurationBonus = 480f;
-          float ianAgeDurationBonus = 900f;
-          float fianAgeDurationBonus = 1200f;
-          float teiAgeDurationBonus = 1800f;
+          float age1DurationBonus = 480f;
+          float age2DurationBonus = 900f;
+          float age3DurationBonus = 1200f;
+          float age4DurationBonus = 1800f;
           if (bIsLegendary) {
-            ageDurationBonus = 240f;
-            ianAgeDurationBonus = 450f;
-            fianAgeDurationBonus = 600f;
-            teiAgeDurationBonus = 900f;
+            age1DurationBonus = 240f;
+            age2DurationBonus = 450f;
+            age3DurationBonus = 600f;
+            age4DurationBonus = 900f;
           }
-          TechLevelSet onAge = new TechLevelSet(1);
-          TechLevelSet ianAge = new TechLevelSet(2);
-          TechLevelSet fianAge = new TechLevelSet(3);
-          TechLevelSet teiAge = new TechLevelSet(4);
-          UtilsCH_UpgradeTech(playerId, onAge, ageDurationBonus, true);
-          UtilsCH_UpgradeTech(playerId, ianAge, ianAgeDurationBonus, true);
-          UtilsCH_UpgradeTech(playerId, fianAge, fianAgeDurationBonus, true);
-          UtilsCH_UpgradeTech(playerId, teiAge, teiAgeDurationBonus, true);
+          UtilsCH_UpgradeTech(playerId, new TechLevelSet(1), age1DurationBonus, true);
+          UtilsCH_UpgradeTech(playerId, new TechLevelSet(2), age2DurationBonus, true);
+          UtilsCH_UpgradeTech(playerId, new TechLevelSet(3), age3DurationBonus, true);
+          UtilsCH_UpgradeTech(playerId, new TechLevelSet(4), age4DurationBonus, true);
         }
       }
     }
@@ -407,8 +403,7 @@ public partial class RMScript : RandomMap {
   private void ForcePlayerAgeUp(int playerId, int age, bool upgradeTech) {
     // The tech upgrade runs before the age check, so it also happens for ages below 1.
     if (upgradeTech) {
-            TechLevelSet tlsAge = new TechLevelSet(age);
-            UtilsCH_UpgradeTech(playerId, tlsAge);
+            UtilsCH_UpgradeTech(playerId, new TechLevelSet(age));
     }
 
     if (age < 1) {
