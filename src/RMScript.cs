@@ -361,9 +361,8 @@ public partial class RMScript : RandomMap
 		}
 		
 		float x = 0.0f;
-		float y = 0.0f;
-		// y receives the area's z coordinate; it is passed as z to both PlaceAtLoc calls below.
-		nuggetArea.GetLocation(ref x, ref y);
+		float z = 0.0f;
+		nuggetArea.GetLocation(ref x, ref z);
 		
 		// Place nugget defenders
 		if(!excludeDefenseGrouping) {
@@ -381,14 +380,14 @@ public partial class RMScript : RandomMap
 				
 			// A failed defender placement is only logged; the nugget is still placed without its
 			// guards.
-			if( extraNuggetDefenders.PlaceAtLoc( nuggetDefenderID, x, y, 1) == 0) 
+			if( extraNuggetDefenders.PlaceAtLoc( nuggetDefenderID, x, z, 1) == 0) 
 			{	// ignoring it and continuing because not essential to the nugget
 				RandomMap.Info("nuggetUtils: placeLegendaryNugget: Failed to place nugget " + m_NextNuggetIndex + " defenders!"); 
 			}
 		}
 		// The nugget joins nuggetClass only after it is placed, so the class never holds an
 		// unplaced nugget.
-		if( nugget1.PlaceAtLoc(0, x, y, 1) == 1) 
+		if( nugget1.PlaceAtLoc(0, x, z, 1) == 1) 
 		{
 			if( nuggetClass != null ) 
 			{
